@@ -9,7 +9,7 @@ using System.Xml;
 using InterfacesControles;
 using System.IO;
 using System.Data;
-using JalberexTools;
+using JalberexTools.xml;
 
 namespace Jalberex.Ihmp.LibraryDataControls
 {
