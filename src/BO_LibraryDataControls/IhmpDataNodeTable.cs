@@ -682,7 +682,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
 
                     if (MailBoxEcranParent.GetNews(_NewsName) == null)
                     {
-                        MailBoxEcranParent.NewsList.Add(this);
+                        MailBoxEcranParent.AddNews(this);
                     }
                 }//fin du test du node parent
 
