@@ -332,6 +332,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
                     foreach (XmlNode node in doc.DocumentElement.ChildNodes[0].SelectNodes(_DataNodeLevelDescription.DataNodePath))
                     {
                         TempDataNode = new ClassDataNodeLevel();
+                        TempDataNode.LoadXml(node, strWr);
 
                         TempDataNode.IhmpDataNodes = IhmpXmlDataTools.ReadObjects<IhmpDataNode>(node, _DataNodeLevelDescription.DataNodeName, strWr);
 
