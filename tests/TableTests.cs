@@ -40,6 +40,7 @@ namespace LibraryDataControls.Tests
       [InlineData("Line", "B", "", "B/Cookies/190")]
       [InlineData("Line", "C", "", "")]
       [InlineData("Product", "Bread", "*", "Knead/10,Bake/35")]
+      [InlineData("Line", "A", "*", "Knead/10,Bake/35,Proof/90")]
       [InlineData("Product", "Bread", "Bake", "Bake/35")]
       public void Job2_FiltersTheRowsByAValue_AndTheSubLevelsByANestedFilter(string name, string value, string stepValue, string rows)
       {

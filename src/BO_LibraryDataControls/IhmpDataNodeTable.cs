@@ -329,7 +329,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
 
                 if (_DataNodeLevelDescription != null)
                 {
-                    foreach (XmlNode node in doc.DocumentElement.ChildNodes[0].SelectNodes(_DataNodeLevelDescription.DataNodePath))
+                    foreach (XmlNode node in doc.ChildNodes[0].SelectNodes(_DataNodeLevelDescription.DataNodePath))
                     {
                         TempDataNode = new ClassDataNodeLevel();
                         TempDataNode.LoadXml(node, strWr);
@@ -743,7 +743,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
                             {
                                 if (DataNodeFiltre.DataNodeFiltre != null)
                                 {
-                                    RetourneLevels = fExecutionFiltrage(DataLevel.DataNodeLevels, DataNodeFiltre.DataNodeFiltre);
+                                    RetourneLevels.AddRange(fExecutionFiltrage(DataLevel.DataNodeLevels, DataNodeFiltre.DataNodeFiltre));
                                 }
                                 else
                                 {
