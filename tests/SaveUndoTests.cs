@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LibraryDataControls.Tests
 {
-   /// <summary>Jobs 8 and 9: Save and Undo, through the buttons' MouseUp, each behind its confirmation</summary>
+   /// <summary>Save and Undo, through the buttons' MouseUp, each behind its confirmation</summary>
    public class SaveUndoTests
    {
       static string Temperature(int recipe)
@@ -24,7 +24,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job8_SaveYesWritesTheEditIntoTheDataFile()
+      public void SaveYesWritesTheEditIntoTheDataFile()
       {
          using (ExampleScreen example = EditBread("250"))
          {
@@ -36,7 +36,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job8_SaveNoLeavesTheDataFileAlone_AndAFailureShowsTheErrorDialog()
+      public void SaveNoLeavesTheDataFileAlone_AndAFailureShowsTheErrorDialog()
       {
          using (ExampleScreen example = EditBread("250"))
          {
@@ -51,7 +51,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job9_UndoYesBringsBackTheFilesValues()
+      public void UndoYesBringsBackTheFilesValues()
       {
          using (ExampleScreen example = EditBread("250"))
          {

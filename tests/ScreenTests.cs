@@ -4,11 +4,11 @@ using Xunit;
 
 namespace LibraryDataControls.Tests
 {
-   /// <summary>Jobs 3 to 7 and 10, on the example's screen driven through its variables file</summary>
+   /// <summary>The example's screen driven through its variables file</summary>
    public class ScreenTests
    {
       [Fact]
-      public void Job3_ReFiltersTheTable_WhenTheFilterVariableChanges()
+      public void ReFiltersTheTable_WhenTheFilterVariableChanges()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -19,7 +19,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job4_ARowClickShowsTheRowsFieldInTheEditor()
+      public void ARowClickShowsTheRowsFieldInTheEditor()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -29,7 +29,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job4_AClickOnTheFrameBeforeARow_KeepsTheEditorListening()
+      public void AClickOnTheFrameBeforeARow_KeepsTheEditorListening()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -40,7 +40,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job5_AnEditChangesTheTableRow_AndEnablesSaveAndUndo()
+      public void AnEditChangesTheTableRow_AndEnablesSaveAndUndo()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -53,7 +53,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job6_TheEnableConditionEnablesAndDisablesTheEditor()
+      public void TheEnableConditionEnablesAndDisablesTheEditor()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -68,7 +68,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job7_APulseOfTheWriteCondition_WritesTheFieldToTheAnimationVariable()
+      public void APulseOfTheWriteCondition_WritesTheFieldToTheAnimationVariable()
       {
          using (ExampleScreen example = new ExampleScreen())
          {
@@ -81,7 +81,7 @@ namespace LibraryDataControls.Tests
       }
 
       [Fact]
-      public void Job10_TheScreenPlacesAndSizesTheControls()
+      public void TheScreenPlacesAndSizesTheControls()
       {
          using (ExampleScreen example = new ExampleScreen())
          {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LibraryDataControls.Tests
 {
-   /// <summary>Jobs 1 and 2: the table loaded from its screen element, on the example's data file</summary>
+   /// <summary>The table loaded from its screen element, on the example's data file</summary>
    public class TableTests
    {
       const string TopLevel = "<DataNodeLevel IdLevel='0' DataNodeName='Data' DataNodePath='/Recipes/Recipe'>{0}</DataNodeLevel>";
@@ -27,7 +27,7 @@ namespace LibraryDataControls.Tests
       [Theory]
       [InlineData("Full", "Line,Product,Temperature")]
       [InlineData("0;2", "Line,Temperature")]
-      public void Job1_ShowsTheRowsOfTheDataFile_InTheViewedColumns(string viewedColumns, string headers)
+      public void ShowsTheRowsOfTheDataFile_InTheViewedColumns(string viewedColumns, string headers)
       {
          DataGrid grid = Load(viewedColumns, string.Format(TopLevel, ""), string.Format(Filter, 0, "Line", "*", ""));
 
@@ -42,7 +42,7 @@ namespace LibraryDataControls.Tests
       [InlineData("Product", "Bread", "*", "Knead/10,Bake/35")]
       [InlineData("Line", "A", "*", "Knead/10,Bake/35,Proof/90")]
       [InlineData("Product", "Bread", "Bake", "Bake/35")]
-      public void Job2_FiltersTheRowsByAValue_AndTheSubLevelsByANestedFilter(string name, string value, string stepValue, string rows)
+      public void FiltersTheRowsByAValue_AndTheSubLevelsByANestedFilter(string name, string value, string stepValue, string rows)
       {
          string nested = stepValue == "" ? "" : string.Format(Filter, 1, "Step", stepValue, "");
          DataGrid grid = Load("Full", string.Format(TopLevel, StepLevel), string.Format(Filter, 0, name, value, nested));
