@@ -255,7 +255,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
          object value = null;
          if (_ConditionEnable != null)
          {
-            ((VariableDC)_ConditionEnable).ReadValue("read value IhmpCtrlDataNode state", ref value);
+            _ConditionEnable.ReadValue("read value IhmpCtrlDataNode state", ref value);
             if (value != null)
             {
                if (_ConditionEnable.TestEtat(value) == true)
@@ -361,8 +361,8 @@ namespace Jalberex.Ihmp.LibraryDataControls
          Font MaPolice;
          float fs;
 
-         fs = (float)0.30 * HauteurControl;
-         MaPolice = new Font("Microsoft Sans Serif", fs, FontStyle.Regular, GraphicsUnit.Point, (byte)(0));
+         fs = 0.30f * HauteurControl;
+         MaPolice = new Font("Microsoft Sans Serif", fs, FontStyle.Regular, GraphicsUnit.Point, 0);
          return MaPolice;
       }
       public string GetLargeurControl()

@@ -582,13 +582,11 @@ namespace Jalberex.Ihmp.LibraryDataControls
                 return true;
         }
 
-        private void gestionApparenceDataTable(DataTable MydataTable)
+        private void gestionApparenceDataTable(DataTable dataTable)
         {
             //parametrage de l'apparence du datagrid
 
             DataGridTableStyle TS = new System.Windows.Forms.DataGridTableStyle();
-
-            DataTable dataTable = MydataTable;
 
             TS.MappingName = dataTable.TableName;
 
@@ -789,7 +787,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
             else
                 MonEntier = (Single)(0.6 * HauteurControl + 6);
             MonEntier = (Single)(0.30 * HauteurControl);
-            MaFonAEcrire = new Font("Microsoft Sans Serif", MonEntier, FontStyle.Bold, GraphicsUnit.Point, ((Byte)(0)));
+            MaFonAEcrire = new Font("Microsoft Sans Serif", MonEntier, FontStyle.Bold, GraphicsUnit.Point, 0);
 
             return MaFonAEcrire;
         }
