@@ -328,9 +328,9 @@ namespace Jalberex.Ihmp.LibraryDataControls
          }
 
          // Recherche de la newsName
-         foreach (XmlAttribute curChildNode in curNode.Attributes)
+         foreach (XmlAttribute curAttribute in curNode.Attributes)
          {
-            if (curChildNode.Name == "NewsName")
+            if (curAttribute.Name == "NewsName")
                _NewsName = XmlDataTools.ReadAttributeTextValue(curNode, "NewsName", strWr);
          }
  

@@ -624,7 +624,7 @@ namespace Jalberex.Ihmp.LibraryDataControls
             try
             {
 
-                DataColumn Columns;
+                DataColumn Column;
 
                 int indeColumns = 0;
 
@@ -632,28 +632,28 @@ namespace Jalberex.Ihmp.LibraryDataControls
                 foreach (IhmpDataNode element in ListeDonnees[0].IhmpDataNodes)
                 {
                     if (tableResult.Columns.Contains(element.DataText))
-                        Columns = new DataColumn(element.DataText + indeColumns, System.Type.GetType("System.String"));
+                        Column = new DataColumn(element.DataText + indeColumns, System.Type.GetType("System.String"));
                     else
-                        Columns = new DataColumn(element.DataText, System.Type.GetType("System.String"));
+                        Column = new DataColumn(element.DataText, System.Type.GetType("System.String"));
 
-                    tableResult.Columns.Add(Columns);
+                    tableResult.Columns.Add(Column);
                     indeColumns++;
                 }
 
                 indeColumns = 0;
-                DataRow Rows;
+                DataRow Row;
 
                 foreach (ClassDataNodeLevel Nodes in ListeDonnees)
                 {
-                    Rows = tableResult.NewRow();
+                    Row = tableResult.NewRow();
 
                     for (int i = 0; i < Nodes.IhmpDataNodes.Count; i++)
                     {
-                        Rows[i] = Nodes.IhmpDataNodes[i].CurrentValue;
+                        Row[i] = Nodes.IhmpDataNodes[i].CurrentValue;
                         indeColumns++;
                     }
 
-                    tableResult.Rows.Add(Rows);
+                    tableResult.Rows.Add(Row);
                 }
 
                 ds.Tables.Add(tableResult);
@@ -780,14 +780,14 @@ namespace Jalberex.Ihmp.LibraryDataControls
         private Font CalculFont(int HauteurControl)
         {
             Font MaFonAEcrire;
-            Single MonEntier;
+            Single TaillePolice;
             //on change la taille de la fonte en la rapportant a la taille du control
             if (HauteurControl < 80)
-                MonEntier = (Single)(0.6 * HauteurControl + 1);
+                TaillePolice = (Single)(0.6 * HauteurControl + 1);
             else
-                MonEntier = (Single)(0.6 * HauteurControl + 6);
-            MonEntier = (Single)(0.30 * HauteurControl);
-            MaFonAEcrire = new Font("Microsoft Sans Serif", MonEntier, FontStyle.Bold, GraphicsUnit.Point, 0);
+                TaillePolice = (Single)(0.6 * HauteurControl + 6);
+            TaillePolice = (Single)(0.30 * HauteurControl);
+            MaFonAEcrire = new Font("Microsoft Sans Serif", TaillePolice, FontStyle.Bold, GraphicsUnit.Point, 0);
 
             return MaFonAEcrire;
         }
